@@ -114,9 +114,10 @@ using UnityEngine.UI;
                     if (dataArray.Length == 3) {
                         // Convert.ToSingle parses with the current culture, so the decimal
                         // separator the device sends must match it.
-                        pitch = Convert.ToSingle(dataArray[0]);
-                        roll = Convert.ToSingle(dataArray[1]);
-                        yaw = Convert.ToSingle(dataArray[2]);
+                        float[] angles = Array.ConvertAll(dataArray, Convert.ToSingle);
+                        pitch = angles[0];
+                        roll = angles[1];
+                        yaw = angles[2];
                     }
                 }catch (Exception) {
 
