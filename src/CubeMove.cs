@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO.Ports;
 using System.Threading;
 using UnityEngine;
@@ -112,9 +113,7 @@ using UnityEngine.UI;
                 try {
                     string[] dataArray = sp.ReadLine().Split(',');
                     if (dataArray.Length == 3) {
-                        // Convert.ToSingle parses with the current culture, so the decimal
-                        // separator the device sends must match it.
-                        float[] angles = Array.ConvertAll(dataArray, Convert.ToSingle);
+                        float[] angles = Array.ConvertAll(dataArray, s => Convert.ToSingle(s, CultureInfo.InvariantCulture));
                         pitch = angles[0];
                         roll = angles[1];
                         yaw = angles[2];

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.IO.Ports;
 using System.Threading;
@@ -89,5 +90,17 @@ public class CubeMoveTests : IDisposable {
         Send("4,5,6");
         Assert.Equal("pitch: 0", cube.pitchText.text);
         Assert.Equal("", Sensed("late\n"));
+    }
+
+    [Fact]
+    public void AnglesParseAlikeUnderACommaDecimalCulture() {
+        CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+        try {
+            Connect();
+            Send("10,20.5,30");
+            Assert.Equal(-20.5f, cube.transform.eulerAngles.z);
+        } finally {
+            CultureInfo.DefaultThreadCurrentCulture = null;
+        }
     }
 }
