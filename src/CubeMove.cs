@@ -66,6 +66,9 @@ using UnityEngine.UI;
         //开启串口
         public void OpenPort() {
             // The port name comes from the dropdown caption.
+            if (sp != null && sp.IsOpen) {
+                ClosePort();
+            }
             sp = new SerialPort(comDropdown.captionText.text, baudRate, parity, dataBits, stopBits);
             sp.ReadTimeout = 400;
 
@@ -127,7 +130,7 @@ using UnityEngine.UI;
         //发送数据
         public void WriteData(string dataStr) {
             // Nothing is sent while the port is closed.
-            if (sp.IsOpen) {
+            if (sp != null && sp.IsOpen) {
                 sp.Write(dataStr);
             }
         }

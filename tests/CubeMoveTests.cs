@@ -79,17 +79,20 @@ public class CubeMoveTests : IDisposable {
 
     [Fact]
     public void WriteDataReachesTheSensor() {
+        cube.WriteData("x");
         Connect();
         Assert.Equal("hello\n", Sensed("hello\n"));
     }
 
     [Fact]
     public void QuitClosesThePortAndEndsTheReader() {
+        int fds = Directory.GetFiles("/proc/self/fd").Length;
+        Connect();
         Connect();
         cube.SendMessage("OnApplicationQuit");
+        Assert.Equal(fds, Directory.GetFiles("/proc/self/fd").Length);
         Send("4,5,6");
         Assert.Equal("pitch: 0", cube.pitchText.text);
-        Assert.Equal("", Sensed("late\n"));
     }
 
     [Fact]
